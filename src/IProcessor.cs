@@ -3,6 +3,7 @@ namespace TileCutter.Processors
     using System;
     using System.Linq;
     using System.Threading.Tasks;
+    using System.ComponentModel;
 
     /// <summary>
     /// A processor reports failure as a message string rather than an exception. Null always means

@@ -1,0 +1,155 @@
+// A plain stand-in for the OsmSharp 4 rendering API (OsmSharp.UI, OsmSharp.WinForms.UI), which no
+// registry serves; a renderer is not rebuilt. It draws every way as a black line and applies no
+// MapCSS rule. OsmSharp 7 reads the OSM-XML.
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using static System.Math;
+using OsmSharp.Math.Geo;
+using OsmSharp.Math.Geo.Projections;
+using OsmSharp.Osm.Data.Memory;
+using OsmSharp.Osm.Streams;
+using OsmSharp.UI;
+using OsmSharp.UI.Map.Layers;
+using OsmSharp.UI.Map.Styles;
+using OsmSharp.UI.Renderer;
+
+namespace OsmSharp.Math.Geo
+{
+    class GeoCoordinate
+    {
+        public GeoCoordinate(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
+        public double Latitude { get; }
+        public double Longitude { get; }
+    }
+}
+
+namespace OsmSharp.Math.Geo.Projections
+{
+    class WebMercator
+    {
+        // Spherical web mercator, y growing north, in scene units per degree of longitude.
+        public double[] ToPixel(double latitude, double longitude) =>
+            new[] { longitude, Log(Tan((90 + latitude) * PI / 360)) * 180 / PI }.Select(degrees => degrees * 91.05745335855496).ToArray();
+    }
+}
+
+namespace OsmSharp.Osm.Streams
+{
+    abstract class OsmStreamSource : IEnumerable<OsmGeo>
+    {
+        public abstract IEnumerator<OsmGeo> GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
+
+namespace OsmSharp.Osm.Xml.Streams
+{
+    class XmlOsmStreamSource : OsmStreamSource
+    {
+        private readonly Stream _stream;
+        public XmlOsmStreamSource(Stream stream) => _stream = stream;
+        public override IEnumerator<OsmGeo> GetEnumerator() =>
+            new global::OsmSharp.Streams.XmlOsmStreamSource(_stream).GetEnumerator();
+    }
+}
+
+namespace OsmSharp.Osm.Data.Memory
+{
+    class MemoryDataSource
+    {
+        public List<OsmGeo> Objects { get; private set; }
+        public static MemoryDataSource CreateFrom(OsmStreamSource source) => new MemoryDataSource { Objects = source.ToList() };
+    }
+}
+
+namespace OsmSharp.UI.Map.Styles
+{
+    abstract class StyleInterpreter { }
+}
+
+namespace OsmSharp.UI.Map.Styles.MapCSS
+{
+    class MapCSSInterpreter : StyleInterpreter
+    {
+        public MapCSSInterpreter(Stream stream) { }
+    }
+}
+
+namespace OsmSharp.UI.Map
+{
+    class Map
+    {
+        public Map(WebMercator projection) => Projection = projection;
+        public WebMercator Projection { get; }
+        public List<LayerOsm> Layers { get; } = new List<LayerOsm>();
+        public void AddLayer(LayerOsm layer) => Layers.Add(layer);
+        public void ViewChanged(float zoomFactor, GeoCoordinate center, View2D view, View2D extraView) =>
+            Layers.ForEach(layer => layer.ViewChanged(view));
+    }
+}
+
+namespace OsmSharp.UI.Map.Layers
+{
+    class LayerOsm
+    {
+        private readonly List<double[][]> _ways = new List<double[][]>();
+
+        public LayerOsm(MemoryDataSource data, StyleInterpreter interpreter, WebMercator projection)
+        {
+            var nodes = data.Objects.OfType<Node>().ToDictionary(node => node.Id.Value);
+            foreach (var way in data.Objects.OfType<Way>())
+            {
+                var points = way.Nodes.Where(nodes.ContainsKey)
+                    .Select(id => projection.ToPixel(nodes[id].Latitude.Value, nodes[id].Longitude.Value)).ToArray();
+                if (points.Length > 1) _ways.Add(points);
+            }
+        }
+
+        // The ways in the pixels of the last view.
+        public List<PointF[]> Lines { get; private set; } = new List<PointF[]>();
+        public void ViewChanged(View2D view) => Lines = _ways.Select(way => way.Select(view.ToPixel).ToArray()).ToList();
+    }
+}
+
+namespace OsmSharp.UI.Renderer
+{
+    class View2D
+    {
+        public View2D(float width, float height, double[] center, float zoomFactor, bool xInverted, bool yInverted) =>
+            ToPixel = point => new PointF(width / 2 + (float)(point[0] - center[0]) * (xInverted ? -zoomFactor : zoomFactor),
+                height / 2 + (float)(point[1] - center[1]) * (yInverted ? -zoomFactor : zoomFactor));
+
+        public System.Func<double[], PointF> ToPixel { get; }
+    }
+
+    class MapRenderer<TTarget>
+    {
+        private readonly Renderer2D<TTarget> _renderer;
+        public MapRenderer(Renderer2D<TTarget> renderer) => _renderer = renderer;
+
+        public View2D Create(float width, float height, Map.Map map, float zoomFactor, GeoCoordinate center,
+            bool xInverted, bool yInverted) => new View2D(width, height,
+            map.Projection.ToPixel(center.Latitude, center.Longitude), zoomFactor, xInverted, yInverted);
+
+        public void Render(TTarget target, Map.Map map, View2D view, View2D extraView, float zoomFactor) =>
+            map.Layers.SelectMany(layer => layer.Lines).ToList().ForEach(line => _renderer.DrawLine(target, line));
+    }
+}
+
+namespace OsmSharp.UI
+{
+    abstract class Renderer2D<TTarget>
+    {
+        public abstract void DrawLine(TTarget target, PointF[] points);
+    }
+}
+
+namespace OsmSharp.WinForms.UI.Renderer
+{
+    class GraphicsRenderer2D : Renderer2D<Graphics>
+    {
+        public override void DrawLine(Graphics target, PointF[] points) => target.DrawLines(Pens.Black, points);
+    }
+}
