@@ -1,6 +1,5 @@
-// A plain stand-in for the OsmSharp 4 rendering API (OsmSharp.UI, OsmSharp.WinForms.UI), which no
-// registry serves; a renderer is not rebuilt. It draws every way as a black line and applies no
-// MapCSS rule. OsmSharp 7 reads the OSM-XML.
+// A plain stand-in for the OsmSharp 4 rendering API, which no registry serves: it draws every way
+// as a black line and applies no MapCSS rule. OsmSharp 7 reads the OSM-XML.
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -8,11 +7,7 @@ using System.Linq;
 using static System.Math;
 using OsmSharp.Math.Geo;
 using OsmSharp.Math.Geo.Projections;
-using OsmSharp.Osm.Data.Memory;
 using OsmSharp.Osm.Streams;
-using OsmSharp.UI;
-using OsmSharp.UI.Map.Layers;
-using OsmSharp.UI.Map.Styles;
 using OsmSharp.UI.Renderer;
 
 namespace OsmSharp.Math.Geo
@@ -29,7 +24,6 @@ namespace OsmSharp.Math.Geo.Projections
 {
     class WebMercator
     {
-        // Spherical web mercator, y growing north, in scene units per degree of longitude.
         public double[] ToPixel(double latitude, double longitude) =>
             new[] { longitude, Log(Tan((90 + latitude) * PI / 360)) * 180 / PI }.Select(degrees => degrees * 91.05745335855496).ToArray();
     }
@@ -37,21 +31,14 @@ namespace OsmSharp.Math.Geo.Projections
 
 namespace OsmSharp.Osm.Streams
 {
-    abstract class OsmStreamSource : IEnumerable<OsmGeo>
-    {
-        public abstract IEnumerator<OsmGeo> GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
-    }
+    abstract class OsmStreamSource : List<OsmGeo> { }
 }
 
 namespace OsmSharp.Osm.Xml.Streams
 {
     class XmlOsmStreamSource : OsmStreamSource
     {
-        private readonly Stream _stream;
-        public XmlOsmStreamSource(Stream stream) => _stream = stream;
-        public override IEnumerator<OsmGeo> GetEnumerator() =>
-            new global::OsmSharp.Streams.XmlOsmStreamSource(_stream).GetEnumerator();
+        public XmlOsmStreamSource(Stream stream) => AddRange(new OsmSharp.Streams.XmlOsmStreamSource(stream));
     }
 }
 
@@ -83,8 +70,8 @@ namespace OsmSharp.UI.Map
     {
         public Map(WebMercator projection) => Projection = projection;
         public WebMercator Projection { get; }
-        public List<LayerOsm> Layers { get; } = new List<LayerOsm>();
-        public void AddLayer(LayerOsm layer) => Layers.Add(layer);
+        public List<Layers.LayerOsm> Layers { get; } = new List<Layers.LayerOsm>();
+        public void AddLayer(Layers.LayerOsm layer) => Layers.Add(layer);
         public void ViewChanged(float zoomFactor, GeoCoordinate center, View2D view, View2D extraView) =>
             Layers.ForEach(layer => layer.ViewChanged(view));
     }
@@ -94,21 +81,16 @@ namespace OsmSharp.UI.Map.Layers
 {
     class LayerOsm
     {
-        private readonly List<double[][]> _ways = new List<double[][]>();
+        private readonly List<double[][]> _ways;
 
-        public LayerOsm(MemoryDataSource data, StyleInterpreter interpreter, WebMercator projection)
+        public LayerOsm(Osm.Data.Memory.MemoryDataSource data, Styles.StyleInterpreter interpreter, WebMercator projection)
         {
             var nodes = data.Objects.OfType<Node>().ToDictionary(node => node.Id.Value);
-            foreach (var way in data.Objects.OfType<Way>())
-            {
-                var points = way.Nodes.Where(nodes.ContainsKey)
-                    .Select(id => projection.ToPixel(nodes[id].Latitude.Value, nodes[id].Longitude.Value)).ToArray();
-                if (points.Length > 1) _ways.Add(points);
-            }
+            _ways = data.Objects.OfType<Way>().Select(way => way.Nodes.Where(nodes.ContainsKey).Select(id =>
+                projection.ToPixel(nodes[id].Latitude.Value, nodes[id].Longitude.Value)).ToArray()).Where(way => way.Length > 1).ToList();
         }
 
-        // The ways in the pixels of the last view.
-        public List<PointF[]> Lines { get; private set; } = new List<PointF[]>();
+        public List<PointF[]> Lines;
         public void ViewChanged(View2D view) => Lines = _ways.Select(way => way.Select(view.ToPixel).ToArray()).ToList();
     }
 }
@@ -117,11 +99,7 @@ namespace OsmSharp.UI.Renderer
 {
     class View2D
     {
-        public View2D(float width, float height, double[] center, float zoomFactor, bool xInverted, bool yInverted) =>
-            ToPixel = point => new PointF(width / 2 + (float)(point[0] - center[0]) * (xInverted ? -zoomFactor : zoomFactor),
-                height / 2 + (float)(point[1] - center[1]) * (yInverted ? -zoomFactor : zoomFactor));
-
-        public System.Func<double[], PointF> ToPixel { get; }
+        public System.Func<double[], PointF> ToPixel;
     }
 
     class MapRenderer<TTarget>
@@ -129,12 +107,15 @@ namespace OsmSharp.UI.Renderer
         private readonly Renderer2D<TTarget> _renderer;
         public MapRenderer(Renderer2D<TTarget> renderer) => _renderer = renderer;
 
-        public View2D Create(float width, float height, Map.Map map, float zoomFactor, GeoCoordinate center,
-            bool xInverted, bool yInverted) => new View2D(width, height,
-            map.Projection.ToPixel(center.Latitude, center.Longitude), zoomFactor, xInverted, yInverted);
+        public View2D Create(float width, float height, Map.Map map, float zoomFactor, GeoCoordinate center, bool xInverted, bool yInverted)
+        {
+            var middle = map.Projection.ToPixel(center.Latitude, center.Longitude);
+            return new View2D { ToPixel = point => new PointF(width / 2 + (float)(point[0] - middle[0]) * (xInverted ? -zoomFactor : zoomFactor),
+                height / 2 + (float)(point[1] - middle[1]) * (yInverted ? -zoomFactor : zoomFactor)) };
+        }
 
         public void Render(TTarget target, Map.Map map, View2D view, View2D extraView, float zoomFactor) =>
-            map.Layers.SelectMany(layer => layer.Lines).ToList().ForEach(line => _renderer.DrawLine(target, line));
+            map.Layers.ForEach(layer => layer.Lines.ForEach(line => _renderer.DrawLine(target, line)));
     }
 }
 
@@ -148,7 +129,7 @@ namespace OsmSharp.UI
 
 namespace OsmSharp.WinForms.UI.Renderer
 {
-    class GraphicsRenderer2D : Renderer2D<Graphics>
+    class GraphicsRenderer2D : OsmSharp.UI.Renderer2D<Graphics>
     {
         public override void DrawLine(Graphics target, PointF[] points) => target.DrawLines(Pens.Black, points);
     }
