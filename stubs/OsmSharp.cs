@@ -47,7 +47,7 @@ namespace OsmSharp.Osm.Data.Memory
     class MemoryDataSource
     {
         public List<OsmGeo> Objects { get; private set; }
-        public static MemoryDataSource CreateFrom(OsmStreamSource source) => new MemoryDataSource { Objects = source.ToList() };
+        public static MemoryDataSource CreateFrom(OsmStreamSource source) => new MemoryDataSource { Objects = source };
     }
 }
 
