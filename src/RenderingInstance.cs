@@ -99,7 +99,7 @@ namespace TileCutter.Processors
 
             // The scale grows with the tile count, so each zoom step doubles it.
             var tileMeter = 100 * (tileSize / (double)pixelSize);
-            var mapSceale = System.Convert.ToSingle(tileMeter * tilesAtZoom);
+            var mapScale = System.Convert.ToSingle(tileMeter * tilesAtZoom);
 
             // create the bitmap
             var bitmap = new Bitmap(tileSize, tileSize);
@@ -115,14 +115,14 @@ namespace TileCutter.Processors
             graphics.FillRectangle(Brushes.Red, 0, 0, tileSize, tileSize);
 
             // create a view.
-            var view = this.Renderer.Create(tileSize, tileSize, this.Map, mapSceale, centerLocation,
+            var view = this.Renderer.Create(tileSize, tileSize, this.Map, mapScale, centerLocation,
                 false, true);
 
             // create the view.
-            this.Map.ViewChanged(mapSceale, centerLocation, view, view);
+            this.Map.ViewChanged(mapScale, centerLocation, view, view);
 
             // render the image in the buffer
-            this.Renderer.Render(graphics, this.Map, view, view, mapSceale);
+            this.Renderer.Render(graphics, this.Map, view, view, mapScale);
 
             // release graphical resources.
             graphics.Dispose();
